@@ -45,6 +45,48 @@ namespace Slps.Runtime.Configuration.Tests
             }
         }
 
+        [Fact]
+        public void InstallCreatesStorage()
+        {
+            var (code, output, _) = Run("", "/install");
+            Assert.Equal(0, code);
+            Assert.Contains("Installation step completed", output);
+            Assert.True(StorageExists);
+        }
+
+        [Fact]
+        public void InstallFailureIsReportedWithDetails()
+        {
+            // A plain file where Mono wants its registry folder makes it throw an IOException.
+            File.WriteAllText(registry, "");
+            var (code, _, error) = Run("", "/install");
+            Assert.Equal(2, code);
+            Assert.Contains("There has been a problem configuring SLPS Runtime services", error);
+            Assert.Contains("System.IO.IOException", error);
+            // Only denied access earns the administrative rights hint.
+            Assert.DoesNotContain("administrative rights", error);
+        }
+
+        [Fact]
+        public void ObliterateForceDeletesStorage()
+        {
+            Run("", "/install");
+            var (code, output, _) = Run("", "/obliterate", "/force");
+            Assert.Equal(0, code);
+            Assert.Contains("Obliteration step completed", output);
+            Assert.False(StorageExists);
+        }
+
+        [Fact]
+        public void ObliterateUnconfirmedKeepsStorage()
+        {
+            Run("", "/install");
+            var (code, output, _) = Run("n", "/obliterate");
+            Assert.Equal(1, code);
+            Assert.Contains("Skipping deletion", output);
+            Assert.True(StorageExists);
+        }
+
         [Theory]
         [InlineData("/help")]
         [InlineData("/?")]
