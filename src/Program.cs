@@ -25,12 +25,12 @@ namespace Slps.Runtime.Configuration
                 {
                     IDictionary stateSaver = new Hashtable();
                     
-                    var ai = new AssemblyInstaller(typeof(PermutationInstaller).Assembly, args);
+                    var assemblyInstaller = new AssemblyInstaller(typeof(PermutationInstaller).Assembly, args);
                     // Wrapping in TransactedInstaller runs Install then Commit, or Rollback if
                     // installation fails, matching installutil behaviour; the full args array,
                     // including "/install" itself, is passed on as installer options.
-                    var ti = new TransactedInstaller {Installers = {ai}};
-                    ti.Install(stateSaver);
+                    var transactedInstaller = new TransactedInstaller {Installers = {assemblyInstaller}};
+                    transactedInstaller.Install(stateSaver);
                     return true;
                 });
             if (args.Length >= 1 && ParameterIsOption(args[0], "obliterate"))
